@@ -270,7 +270,7 @@ namespace ZFMergeConverter
                 AffineMatrix tm = new AffineMatrix();
                 // Rotation happens about the stamp's centre, in points. It is applied before
                 // drawing, so every line and decoration rotates with it.
-                tm.RotateAtPrepend(rotation, (cx + maxLineWidth / 2) * 72, (stampHeight1 - cy + stampHeight / 2) * 72);
+                tm.RotateAtPrepend(rotation, (cx + maxLineWidth / 2) * 72, (stampHeight1 - cy - stampHeight / 2) * 72);
                 g.MultiplyTransform(tm);
 
                 // Draw stamp lines.
