@@ -99,7 +99,6 @@ namespace ZFMergeConverter.Tests
                 NewMerge(folder, main),
                 NewMerge(folder, main, file, missing),
             };
-            refused[2].Files = null;
 
             foreach (Merge merge in refused)
             {
