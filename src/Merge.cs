@@ -94,8 +94,8 @@ namespace ZFMergeConverter
             bool result = false;
 
             // The main file is opened from a temp copy, so the input file itself is never
-            // modified. Two inputs with the same file name share this temp path.
-            string ss = Path.Combine(Path.GetTempPath(), Path.GetFileName(InputPath));
+            // modified. Each call gets a new temp file, so it is never the input itself.
+            string ss = Path.GetTempFileName();
             File.Copy(InputPath, ss, true);
 
             using (PdfDocument file = new PdfDocument(ss))

@@ -8,7 +8,7 @@ using UglyToad.PdfPig.Fonts.Standard14Fonts;
 using UglyToad.PdfPig.Writer;
 using Xunit;
 
-// Merge's flag is static and its temp copy is named after the input file.
+// Merge's flag is static.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ZFMergeConverter.Tests
@@ -105,6 +105,18 @@ namespace ZFMergeConverter.Tests
                 Assert.False(merge.Convert());
                 Assert.False(File.Exists(merge.OutputPath));
             }
+        }
+
+        [Fact]
+        public void Convert_KeepsAnInputThatIsInTheTempFolder()
+        {
+            string folder = NewFolder();
+            string main = WritePdf(Path.GetTempPath(), "ZFMergeConverter.Tests.main.pdf", "M1");
+            byte[] before = File.ReadAllBytes(main);
+
+            Assert.True(NewMerge(folder, main, WritePdf(folder, "file.pdf", "F1")).Convert());
+
+            Assert.Equal(before, File.ReadAllBytes(main));
         }
 
         [Fact]
