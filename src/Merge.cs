@@ -96,61 +96,67 @@ namespace ZFMergeConverter
             // The main file is opened from a temp copy, so the input file itself is never
             // modified. Each call gets a new temp file, so it is never the input itself.
             string ss = Path.GetTempFileName();
-            File.Copy(InputPath, ss, true);
 
-            using (PdfDocument file = new PdfDocument(ss))
-            {
-                foreach (string fname in Files)
-                {
-                    using (PdfDocument doc = new PdfDocument(fname))
-                    {
-                        // Pages are appended in the order of Files, after the main document's own
-                        // pages.
-                        file.Pages.AddRange(doc.Pages.ToArray());
-                    }
-                }
-
-                // Only page 1 is stamped, after merging, so the stamp lands on the main document's
-                // first page.
-                if (Merge.flag == 0)
-                {
-                    SizeF sizeF = file.Pages[0].Size;
-                    // Converts points to millimetres, the unit StampDocument expects. For example,
-                    // an A4 width of 595 pt gives 595 / 72 * 25.4 ≈ 210 mm.
-                    sizeF.Width = sizeF.Width / 72 * 25.4f;
-                    sizeF.Height = sizeF.Height / 72 * 25.4f;
-                    Stamp.StampDocument(file, 1, "DEMO VERSION", "Arial", 0, new RectangleF(0, 0, sizeF.Width, sizeF.Height), 1, 1, 45, Color.Red, true, true, false, false, false);
-                }
-
-                // The cleanup options run as part of the conversion, so the document is cleaned
-                // before the fonts are packed and it is saved.
-                PdfA3bConverter converter = new PdfA3bConverter();
-                converter.DocumentCleanup.RemoveDuplicateResources = true;
-                converter.DocumentCleanup.RemoveInvalidBookmarks = true;
-                converter.DocumentCleanup.RemoveInvalidLinks = true;
-                converter.DocumentCleanup.RemoveUnusedNamedResources = true;
-                converter.DocumentCleanup.RemoveUnusedNames = true;
-                converter.DocumentCleanup.RemoveUnusedPages = true;
-                // If conversion fails, nothing is written and the method returns false. The temp
-                // copy is still removed below.
-                if (converter.Convert(file))
-                {
-                    file.FontManager.PackAllFonts();
-                    file.Save(OutputPath);
-                    result = true;
-                }
-            }
-
-            // Deleting the temp copy is best effort. A failure here never changes the result.
             try
             {
-                if (File.Exists(ss))
+                File.Copy(InputPath, ss, true);
+                using (PdfDocument file = new PdfDocument(ss))
                 {
-                    File.Delete(ss);
+                    foreach (string fname in Files)
+                    {
+                        using (PdfDocument doc = new PdfDocument(fname))
+                        {
+                            // Pages are appended in the order of Files, after the main document's own
+                            // pages.
+                            file.Pages.AddRange(doc.Pages.ToArray());
+                        }
+                    }
+
+                    // Only page 1 is stamped, after merging, so the stamp lands on the main document's
+                    // first page.
+                    if (Merge.flag == 0)
+                    {
+                        SizeF sizeF = file.Pages[0].Size;
+                        // Converts points to millimetres, the unit StampDocument expects. For example,
+                        // an A4 width of 595 pt gives 595 / 72 * 25.4 ≈ 210 mm.
+                        sizeF.Width = sizeF.Width / 72 * 25.4f;
+                        sizeF.Height = sizeF.Height / 72 * 25.4f;
+                        Stamp.StampDocument(file, 1, "DEMO VERSION", "Arial", 0, new RectangleF(0, 0, sizeF.Width, sizeF.Height), 1, 1, 45, Color.Red, true, true, false, false, false);
+                    }
+
+                    // The cleanup options run as part of the conversion, so the document is cleaned
+                    // before the fonts are packed and it is saved.
+                    PdfA3bConverter converter = new PdfA3bConverter();
+                    converter.DocumentCleanup.RemoveDuplicateResources = true;
+                    converter.DocumentCleanup.RemoveInvalidBookmarks = true;
+                    converter.DocumentCleanup.RemoveInvalidLinks = true;
+                    converter.DocumentCleanup.RemoveUnusedNamedResources = true;
+                    converter.DocumentCleanup.RemoveUnusedNames = true;
+                    converter.DocumentCleanup.RemoveUnusedPages = true;
+                    // If conversion fails, nothing is written and the method returns false. The temp
+                    // copy is still removed below.
+                    if (converter.Convert(file))
+                    {
+                        file.FontManager.PackAllFonts();
+                        file.Save(OutputPath);
+                        result = true;
+                    }
                 }
             }
-            catch
-            { }
+            finally
+            {
+                // Deleting the temp copy runs even when the work above throws. It is best effort: a
+                // failure here never changes the result.
+                try
+                {
+                    if (File.Exists(ss))
+                    {
+                        File.Delete(ss);
+                    }
+                }
+                catch
+                { }
+            }
 
             return result;
         }
