@@ -95,12 +95,12 @@ namespace ZFMergeConverter
 
             // The main file is opened from a temp copy, so the input file itself is never
             // modified. Each call gets a new temp file, so it is never the input itself.
-            string ss = Path.GetTempFileName();
+            string tempCopy = Path.GetTempFileName();
 
             try
             {
-                File.Copy(InputPath, ss, true);
-                using (PdfDocument file = new PdfDocument(ss))
+                File.Copy(InputPath, tempCopy, true);
+                using (PdfDocument file = new PdfDocument(tempCopy))
                 {
                     foreach (string fname in Files)
                     {
@@ -116,12 +116,12 @@ namespace ZFMergeConverter
                     // first page.
                     if (Merge.flag == 0)
                     {
-                        SizeF sizeF = file.Pages[0].Size;
+                        SizeF pageSize = file.Pages[0].Size;
                         // Converts points to millimetres, the unit StampDocument expects. For example,
                         // an A4 width of 595 pt gives 595 / 72 * 25.4 ≈ 210 mm.
-                        sizeF.Width = sizeF.Width / 72 * 25.4f;
-                        sizeF.Height = sizeF.Height / 72 * 25.4f;
-                        Stamp.StampDocument(file, 1, "DEMO VERSION", "Arial", 0, new RectangleF(0, 0, sizeF.Width, sizeF.Height), 1, 1, 45, Color.Red, true, true, false, false, false);
+                        pageSize.Width = pageSize.Width / 72 * 25.4f;
+                        pageSize.Height = pageSize.Height / 72 * 25.4f;
+                        Stamp.StampDocument(file, 1, "DEMO VERSION", "Arial", 0, new RectangleF(0, 0, pageSize.Width, pageSize.Height), 1, 1, 45, Color.Red, true, true, false, false, false);
                     }
 
                     // The cleanup options run as part of the conversion, so the document is cleaned
@@ -149,9 +149,9 @@ namespace ZFMergeConverter
                 // failure here never changes the result.
                 try
                 {
-                    if (File.Exists(ss))
+                    if (File.Exists(tempCopy))
                     {
-                        File.Delete(ss);
+                        File.Delete(tempCopy);
                     }
                 }
                 catch
