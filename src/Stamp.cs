@@ -61,11 +61,11 @@ namespace ZFMergeConverter
         {
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Fonts"))
             {
-                string sss = familyName;
-                if (bold) { sss += " Bold"; }
-                if (italic) { sss += " Italic"; }
-                sss += " (TrueType)";
-                string s = key.GetValue(sss, "").ToString();
+                string valueName = familyName;
+                if (bold) { valueName += " Bold"; }
+                if (italic) { valueName += " Italic"; }
+                valueName += " (TrueType)";
+                string s = key.GetValue(valueName, "").ToString();
                 if (s.Length == 0)
                 {
                     s = key.GetValue(familyName + " (TrueType)", "").ToString();
@@ -194,8 +194,8 @@ namespace ZFMergeConverter
                 }
 
                 // This is the page height in inches. It turns top-down y values into PDF's
-                // bottom-up y via stampHeight1 - cy.
-                float stampHeight1 = pdf.Pages[page - 1].Size.Height / 72;
+                // bottom-up y via pageHeight - cy.
+                float pageHeight = pdf.Pages[page - 1].Size.Height / 72;
                 float cx = rect.X;
                 float cy = rect.Y;
 
@@ -227,7 +227,7 @@ namespace ZFMergeConverter
                 }
 
                 // Rotate the stamp.
-                PointF center = new PointF(0, stampHeight1);
+                PointF center = new PointF(0, pageHeight);
                 PointF point1 = Rotate(new PointF(cx, cy), center, -rotation);
                 PointF point2 = Rotate(new PointF(cx + maxLineWidth, cy), center, -rotation);
                 PointF point3 = Rotate(new PointF(cx + maxLineWidth, cy - stampHeight), center, -rotation);
@@ -247,30 +247,30 @@ namespace ZFMergeConverter
                 // This is the extra half-width and half-height that rotation adds. It moves left,
                 // top, right or bottom aligned stamps inward so the rotated text stays inside
                 // rect. Centred stamps need no shift.
-                float cx1 = (maxX - minX - maxLineWidth) / 2;
-                float cy1 = (maxY - minY - stampHeight) / 2;
+                float extraHalfWidth = (maxX - minX - maxLineWidth) / 2;
+                float extraHalfHeight = (maxY - minY - stampHeight) / 2;
 
                 if (horzAlignment == 0)
                 {
-                    cx += cx1;
+                    cx += extraHalfWidth;
                 }
                 if (horzAlignment == 2)
                 {
-                    cx -= cx1;
+                    cx -= extraHalfWidth;
                 }
                 if (vertAlignment == 0)
                 {
-                    cy += cy1;
+                    cy += extraHalfHeight;
                 }
                 if (vertAlignment == 2)
                 {
-                    cy -= cy1;
+                    cy -= extraHalfHeight;
                 }
 
                 AffineMatrix tm = new AffineMatrix();
                 // Rotation happens about the stamp's centre, in points. It is applied before
                 // drawing, so every line and decoration rotates with it.
-                tm.RotateAtPrepend(rotation, (cx + maxLineWidth / 2) * 72, (stampHeight1 - cy - stampHeight / 2) * 72);
+                tm.RotateAtPrepend(rotation, (cx + maxLineWidth / 2) * 72, (pageHeight - cy - stampHeight / 2) * 72);
                 g.MultiplyTransform(tm);
 
                 // Draw stamp lines.
@@ -286,14 +286,14 @@ namespace ZFMergeConverter
                             {
                                 // For right alignment the line is shifted by its full width
                                 // difference, so its right edge matches the widest line.
-                                g.DrawString(stampLines[i].text, pdfFont, fontSize, null, new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72, (stampHeight1 - cy - stampLines[i].dy) * 72));
+                                g.DrawString(stampLines[i].text, pdfFont, fontSize, null, new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72, (pageHeight - cy - stampLines[i].dy) * 72));
                             }
                             else
                             {
                                 // For other alignments the line is shifted by half the width
                                 // difference, which centres it. For left alignment w equals
                                 // maxLineWidth, so the shift is zero.
-                                g.DrawString(stampLines[i].text, pdfFont, fontSize, null, new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72, (stampHeight1 - cy - stampLines[i].dy) * 72));
+                                g.DrawString(stampLines[i].text, pdfFont, fontSize, null, new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72, (pageHeight - cy - stampLines[i].dy) * 72));
                             }
                         }
                     }
@@ -304,11 +304,11 @@ namespace ZFMergeConverter
                     {
                         if (horzAlignment == 2)
                         {
-                            g.DrawString(stampLines[i].text, pdfFont, fontSize, new PdfBrush(foreColor), new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72, (stampHeight1 - cy - stampLines[i].dy) * 72));
+                            g.DrawString(stampLines[i].text, pdfFont, fontSize, new PdfBrush(foreColor), new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72, (pageHeight - cy - stampLines[i].dy) * 72));
                         }
                         else
                         {
-                            g.DrawString(stampLines[i].text, pdfFont, fontSize, new PdfBrush(foreColor), new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72, (stampHeight1 - cy - stampLines[i].dy) * 72));
+                            g.DrawString(stampLines[i].text, pdfFont, fontSize, new PdfBrush(foreColor), new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72, (pageHeight - cy - stampLines[i].dy) * 72));
                         }
                     }
                 }
@@ -330,11 +330,11 @@ namespace ZFMergeConverter
                                         // drawn fontSize/24 thick, a tenth of a line height below
                                         // the baseline. In outline mode it is drawn as a hollow
                                         // rectangle.
-                                        g.DrawRectangle(outlinePen, new RectangleF((cx - (stampLines[i].w - maxLineWidth)) * 72 + fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + maxLineHeight / 10) * 72, stampLines[i].w1 * 72 - fontSize / 6, fontSize / 24));
+                                        g.DrawRectangle(outlinePen, new RectangleF((cx - (stampLines[i].w - maxLineWidth)) * 72 + fontSize / 12, (pageHeight - cy - stampLines[i].dy + maxLineHeight / 10) * 72, stampLines[i].w1 * 72 - fontSize / 6, fontSize / 24));
                                     }
                                     else
                                     {
-                                        g.DrawRectangle(outlinePen, new RectangleF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + maxLineHeight / 10) * 72, stampLines[i].w1 * 72 - fontSize / 6, fontSize / 24));
+                                        g.DrawRectangle(outlinePen, new RectangleF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + fontSize / 12, (pageHeight - cy - stampLines[i].dy + maxLineHeight / 10) * 72, stampLines[i].w1 * 72 - fontSize / 6, fontSize / 24));
                                     }
                                 }
                             }
@@ -346,11 +346,11 @@ namespace ZFMergeConverter
                                     {
                                         // The strikeout sits 7/15 of the line's own height from
                                         // the baseline.
-                                        g.DrawRectangle(outlinePen, new RectangleF((cx - (stampLines[i].w - maxLineWidth)) * 72 + fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72, stampLines[i].w1 * 72 - fontSize / 6, fontSize / 24));
+                                        g.DrawRectangle(outlinePen, new RectangleF((cx - (stampLines[i].w - maxLineWidth)) * 72 + fontSize / 12, (pageHeight - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72, stampLines[i].w1 * 72 - fontSize / 6, fontSize / 24));
                                     }
                                     else
                                     {
-                                        g.DrawRectangle(outlinePen, new RectangleF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72, stampLines[i].w1 * 72 - fontSize / 6, fontSize / 24));
+                                        g.DrawRectangle(outlinePen, new RectangleF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + fontSize / 12, (pageHeight - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72, stampLines[i].w1 * 72 - fontSize / 6, fontSize / 24));
                                     }
                                 }
                             }
@@ -368,11 +368,11 @@ namespace ZFMergeConverter
                                 {
                                     if (horzAlignment == 2)
                                     {
-                                        g.DrawLine(pen, new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72 + fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + maxLineHeight / 10) * 72), new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72 + stampLines[i].w1 * 72 - fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + maxLineHeight / 10) * 72));
+                                        g.DrawLine(pen, new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72 + fontSize / 12, (pageHeight - cy - stampLines[i].dy + maxLineHeight / 10) * 72), new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72 + stampLines[i].w1 * 72 - fontSize / 12, (pageHeight - cy - stampLines[i].dy + maxLineHeight / 10) * 72));
                                     }
                                     else
                                     {
-                                        g.DrawLine(pen, new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + maxLineHeight / 10) * 72), new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + stampLines[i].w1 * 72 - fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + maxLineHeight / 10) * 72));
+                                        g.DrawLine(pen, new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + fontSize / 12, (pageHeight - cy - stampLines[i].dy + maxLineHeight / 10) * 72), new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + stampLines[i].w1 * 72 - fontSize / 12, (pageHeight - cy - stampLines[i].dy + maxLineHeight / 10) * 72));
                                     }
                                 }
                             }
@@ -382,11 +382,11 @@ namespace ZFMergeConverter
                                 {
                                     if (horzAlignment == 2)
                                     {
-                                        g.DrawLine(pen, new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72 + fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72), new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72 + stampLines[i].w1 * 72 - fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72));
+                                        g.DrawLine(pen, new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72 + fontSize / 12, (pageHeight - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72), new PointF((cx - (stampLines[i].w - maxLineWidth)) * 72 + stampLines[i].w1 * 72 - fontSize / 12, (pageHeight - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72));
                                     }
                                     else
                                     {
-                                        g.DrawLine(pen, new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72), new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + stampLines[i].w1 * 72 - fontSize / 12, (stampHeight1 - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72));
+                                        g.DrawLine(pen, new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + fontSize / 12, (pageHeight - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72), new PointF((cx - (stampLines[i].w - maxLineWidth) / 2) * 72 + stampLines[i].w1 * 72 - fontSize / 12, (pageHeight - cy - stampLines[i].dy + 7 * stampLines[i].h / 15) * 72));
                                     }
                                 }
                             }
