@@ -279,7 +279,7 @@ namespace ZFMergeConverter
                     using (PdfPen outlinePen = new PdfPen(foreColor))
                     {
                         g.SetTextRenderingMode(Vintasoft.Imaging.Pdf.Content.TextRenderingMode.OutlineText);
-                        g.SetPen(new PdfPen(foreColor));
+                        g.SetPen(outlinePen);
                         for (int i = 0; i < stampLines.Count; i++)
                         {
                             if (horzAlignment == 2)
